@@ -88,8 +88,8 @@ namespace ToolsCollection.GenerateUnit
         {
             string licenseRet = string.Empty;
             LicenseModule.ALS_Initialize(2);
-            int LicenseModeCid = LicenseModule.ALS_CreateLicense("1.0", 2);
-            if (LicenseModeCid > 0)
+            int licenseID = LicenseModule.ALS_CreateLicense("1.0", 2);
+            if (licenseID > 0)
             {
                 Assignee assignee;
                 assignee = default(Assignee);
@@ -105,7 +105,7 @@ namespace ToolsCollection.GenerateUnit
                 assignor.strOrganization = "";
                 assignor.strName = "";
                 assignor.strURI = "http://license.example/Request/Handle/";//调用授权系统的url地址
-                LicenseModule.ALS_AddPartyInfo(LicenseModeCid, assignor, assignee);
+                LicenseModule.ALS_AddPartyInfo(licenseID, assignor, assignee);
                 Asset asset;
                 asset = default(Asset);
                 asset.strName = "";
@@ -124,9 +124,9 @@ namespace ToolsCollection.GenerateUnit
                 // Takes the same value as strExpireTime, so both change together when expireTime
                 // is given.
                 theconstraint.strUpdateTime = (!string.IsNullOrEmpty(expireTime) ? expireTime : DateTime.Now.AddYears(1).ToString("yyyy-MM-dd HH:mm:ss"));
-                LicenseModule.ALS_AddPermissionInfo(LicenseModeCid, asset, theconstraint, rights);
+                LicenseModule.ALS_AddPermissionInfo(licenseID, asset, theconstraint, rights);
                 IntPtr ptr1 = new IntPtr(0);
-                LicenseModule.ALS_GetLicense(LicenseModeCid, ref ptr1);
+                LicenseModule.ALS_GetLicense(licenseID, ref ptr1);
                 licenseRet = Marshal.PtrToStringUni(ptr1);
             }
             return licenseRet;
