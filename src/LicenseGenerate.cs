@@ -14,7 +14,7 @@ namespace ToolsCollection.GenerateUnit
             String machineCode = string.Empty;
             try
             {
-                IntPtr ptr1 = new IntPtr(0);
+                IntPtr ptr1 = IntPtr.Zero;
                 LicenseModule.ALS_Initialize(2);
                 // A nonzero return leaves machineCode empty; any exception is swallowed and also
                 // yields an empty string.
@@ -58,7 +58,7 @@ namespace ToolsCollection.GenerateUnit
             }
             else
             {
-                IntPtr ptr1 = new IntPtr(0);
+                IntPtr ptr1 = IntPtr.Zero;
                 LicenseModule.ALS_GetErrorMessage(nErrorNo, ref ptr1);
                 strErrorMsg = Marshal.PtrToStringUni(ptr1);
             }
@@ -77,7 +77,7 @@ namespace ToolsCollection.GenerateUnit
             // Zero means success; any other code is turned into the library's own message text.
             if (nRet != 0)
             {
-                IntPtr ptr1 = new IntPtr(0);
+                IntPtr ptr1 = IntPtr.Zero;
                 LicenseModule.ALS_GetErrorMessage(nRet, ref ptr1);
                 str = Marshal.PtrToStringUni(ptr1);
             }
@@ -125,7 +125,7 @@ namespace ToolsCollection.GenerateUnit
                 // is given.
                 theconstraint.strUpdateTime = (!string.IsNullOrEmpty(expireTime) ? expireTime : DateTime.Now.AddYears(1).ToString("yyyy-MM-dd HH:mm:ss"));
                 LicenseModule.ALS_AddPermissionInfo(licenseID, asset, theconstraint, rights);
-                IntPtr ptr1 = new IntPtr(0);
+                IntPtr ptr1 = IntPtr.Zero;
                 LicenseModule.ALS_GetLicense(licenseID, ref ptr1);
                 licenseRet = Marshal.PtrToStringUni(ptr1);
             }
