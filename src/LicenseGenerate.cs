@@ -1,5 +1,4 @@
 using System;
-using ToolsCollection.GenerateUnit;
 using System.Runtime.InteropServices;
 
 namespace ToolsCollection.GenerateUnit
@@ -24,7 +23,7 @@ namespace ToolsCollection.GenerateUnit
                     machineCode = Marshal.PtrToStringUni(ptr1);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
